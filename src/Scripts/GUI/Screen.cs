@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GUI {
+	public abstract class Screen {
+	
+		protected Screen() {
+			
+		}
+	}
+}
