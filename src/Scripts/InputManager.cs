@@ -214,6 +214,6 @@ public class InputManager : MonoBehaviour
 	// Just defines whether the current state of the game allows the player to move or interact
 	private bool DoesPlayerHaveControl()
 	{
-		return GUIState.CurrentScreen.Type == Screen.Overworld && !GameState.IsShowingDialogue && !GameState.IsTransitioning && !GameState.IsEventActive;
+		return GUIState.CurrentScreen.Type == ScreenType.Overworld && !GameState.IsShowingDialogue && !GameState.IsTransitioning && !GameState.IsEventActive;
 	}
 }
