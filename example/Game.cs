@@ -200,7 +200,7 @@ public class Game
 		ShowText();
 	}
 
-	// A line whenever the player stands on another tile or map, or faces another way.
+	// A line whenever the player stands on another tile or map, faces another way, or is hidden or shown.
 	private void ShowPlace()
 	{
 		Vector2 position = GameState.player.CurrentPosition;
@@ -209,6 +209,10 @@ public class Game
 			return;
 		}
 		string place = "[player] " + GameState.tilemap.CurrentMapName + " " + position.x + "," + (-position.y) + " facing " + GameState.player.FacingDirection;
+		if (!GameState.player.GetComponent<SpriteRenderer>().enabled)
+		{
+			place += " (hidden)";
+		}
 		if (place != _lastPlace)
 		{
 			_lastPlace = place;

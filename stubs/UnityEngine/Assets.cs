@@ -115,14 +115,23 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 
+		// What would be heard is printed; nothing is, with the volume at zero.
 		public void Play()
 		{
-			Console.WriteLine("[music] " + (clip is null ? "(none)" : clip.name));
+			Print("[music] ", clip);
 		}
 
 		public void PlayOneShot(AudioClip in_clip)
 		{
-			Console.WriteLine("[sound] " + (in_clip is null ? "(none)" : in_clip.name));
+			Print("[sound] ", in_clip);
+		}
+
+		static void Print(string in_kind, AudioClip in_clip)
+		{
+			if (AudioListener.volume > 0f)
+			{
+				Console.WriteLine(in_kind + (in_clip is null ? "(none)" : in_clip.name));
+			}
 		}
 	}
 
