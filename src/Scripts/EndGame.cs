@@ -13,8 +13,8 @@ public class EndGame : NPCEvent
 
     public override void Activate()
     {
-        GUIState.ShowScreen(ScreenType.EndOfGame);
         GUIState.ShowScreen(ScreenType.Credits);
+        GUIState.ShowScreen(ScreenType.EndOfGame);
     }
 
     public override void LoadFromXML(string in_xml)
