@@ -345,7 +345,7 @@ public static class DAL {
                     }
                 } // cures
 
-                it = new Potion(id, name, useText, description, price, healing, cures);
+                it = new Potion(id, name, useText, description, price, healing, cure ? cures : null);
                 #endregion
                 break;
                 
