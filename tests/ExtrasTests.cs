@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -82,11 +81,7 @@ public class ExtrasTests
 	[Fact]
 	public void SelectCapturesAScreenshotAndSaysSo()
 	{
-		string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dojostorm-shot-" + Guid.NewGuid())).FullName;
-		string working = Directory.GetCurrentDirectory();
-		try
-		{
-			Directory.SetCurrentDirectory(folder);
+		Play.InNewFolder(folder => {
 			using (Play play = new Play())
 			{
 				play.Run(Play.ToMainMenu);
@@ -96,12 +91,7 @@ public class ExtrasTests
 				Assert.Contains("New Game", File.ReadAllText(shots[0]));
 				Assert.Contains("Screenshot captured!", play.Screen);
 			}
-		}
-		finally
-		{
-			Directory.SetCurrentDirectory(working);
-			Directory.Delete(folder, true);
-		}
+		});
 	}
 
 	[Fact]
@@ -132,11 +122,7 @@ public class ExtrasTests
 	[Fact]
 	public void TheModFolderOverridesTheBuiltInDataAndArt()
 	{
-		string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dojostorm-mod-" + Guid.NewGuid())).FullName;
-		string working = Directory.GetCurrentDirectory();
-		try
-		{
-			Directory.SetCurrentDirectory(folder);
+		Play.InNewFolder(folder => {
 			string mod = DAL.modFolder;
 			Directory.CreateDirectory(mod + "core");
 			Directory.CreateDirectory(mod + "students");
@@ -153,11 +139,6 @@ public class ExtrasTests
 				Assert.Equal(300, DAL.attackAnimations[2].width);
 				Assert.Equal(96, DAL.attackAnimations[1].width);
 			}
-		}
-		finally
-		{
-			Directory.SetCurrentDirectory(working);
-			Directory.Delete(folder, true);
-		}
+		});
 	}
 }

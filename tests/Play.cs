@@ -104,6 +104,23 @@ public class Play : IDisposable
 		return output;
 	}
 
+	/// <summary>Runs the action in a new temporary folder as the working directory, then removes it.</summary>
+	public static void InNewFolder(Action<string> in_action)
+	{
+		string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dojostorm-" + Guid.NewGuid())).FullName;
+		string working = Directory.GetCurrentDirectory();
+		try
+		{
+			Directory.SetCurrentDirectory(folder);
+			in_action(folder);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(working);
+			Directory.Delete(folder, true);
+		}
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(_console);

@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		public static int depth { get; set; }
 		public static GUISkin skin { get; set; }
-		public static Color color { get; set; }
+		public static Color color { get; set; } = Color.white;
 
 		/// <summary>What the last frame drew, in the order it was drawn.</summary>
 		public static List<GUIDrawing> drawings { get { return _frame; } }

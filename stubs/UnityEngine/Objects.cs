@@ -86,13 +86,9 @@ namespace UnityEngine
 			component.gameObject = this;
 			components.Add(component);
 			MonoBehaviour behaviour = component as MonoBehaviour;
-			if (!(behaviour is null))
+			if (!(behaviour is null) && Engine.sceneLoaded && activeInHierarchy)
 			{
-				Engine.behaviours.Add(behaviour);
-				if (Engine.sceneLoaded && activeInHierarchy)
-				{
-					Engine.Awaken(behaviour);
-				}
+				Engine.Awaken(behaviour);
 			}
 			return component;
 		}
@@ -234,7 +230,6 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static List<GameObject> objects = new List<GameObject>();
-		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		internal static bool sceneLoaded;
 		internal static float time;
@@ -243,7 +238,6 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			objects.Clear();
-			behaviours.Clear();
 			destroys.Clear();
 			sceneLoaded = false;
 			time = 0f;
@@ -270,7 +264,17 @@ namespace UnityEngine
 		public static void Step(float in_deltaTime)
 		{
 			Time.deltaTime = in_deltaTime;
-			MonoBehaviour[] frame = behaviours.ToArray();
+			List<MonoBehaviour> frame = new List<MonoBehaviour>();
+			foreach (GameObject gameObject in objects)
+			{
+				foreach (Component component in gameObject.components)
+				{
+					if (component is MonoBehaviour behaviour)
+					{
+						frame.Add(behaviour);
+					}
+				}
+			}
 			foreach (MonoBehaviour behaviour in frame)
 			{
 				if (!behaviour.started && IsRunning(behaviour))
@@ -365,14 +369,12 @@ namespace UnityEngine
 				foreach (Component part in gameObject.components)
 				{
 					part.destroyed = true;
-					behaviours.Remove(part as MonoBehaviour);
 				}
 				objects.Remove(gameObject);
 			}
 			else if (!(component is null))
 			{
 				component.gameObject.components.Remove(component);
-				behaviours.Remove(component as MonoBehaviour);
 			}
 		}
 	}
