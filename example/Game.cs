@@ -149,7 +149,7 @@ public class Game
 			Wait(SettleTime);
 			break;
 		case "touch":
-			Vector2 point = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
+			Vector2 point = new Vector2(Number(words[1]), Number(words[2]));
 			Input.AddTouch(point, TouchPhase.Began);
 			Frame();
 			Input.AddTouch(point, TouchPhase.Ended);
@@ -160,7 +160,7 @@ public class Game
 			Wait(SettleTime);
 			break;
 		case "wait":
-			Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+			Wait(Number(words[1]));
 			break;
 		default:
 			_output.WriteLine("unknown command: " + in_command);
@@ -186,6 +186,11 @@ public class Game
 		Frame();
 		Input.SetKey(in_key, false);
 		Wait(SettleTime);
+	}
+
+	private static float Number(string in_word)
+	{
+		return float.Parse(in_word, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	private static KeyCode Key(string[] in_words)

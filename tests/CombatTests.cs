@@ -276,7 +276,7 @@ public class CombatTests
 			Assert.Contains("You run away!", Choose(play, "Run"));
 			play.PressAUntil(() => !GameState.IsInCombat);
 			Assert.Equal(ScreenType.Overworld, GUIState.CurrentScreen.Type);
-			Assert.Equal(0, GameState.player.Team[0].Experience - 55);
+			Assert.Equal(55, GameState.player.Team[0].Experience);                              // no experience for running
 		}
 	}
 

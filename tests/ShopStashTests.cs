@@ -18,7 +18,7 @@ public class ShopStashTests
 	static int Amount(int in_id)
 	{
 		Item item = DAL.GetItemByID(in_id);
-		return GameState.player.HasItem(item) ? Enumerable.Range(0, GameState.player.GetNumberOfItems()).Select(i => { Item found; int amount; GameState.player.GetItemAndAmountAtIndex(i, out found, out amount); return found == item ? amount : 0; }).Sum() : 0;
+		return Enumerable.Range(0, GameState.player.GetNumberOfItems()).Sum(i => { Item found; int amount; GameState.player.GetItemAndAmountAtIndex(i, out found, out amount); return found == item ? amount : 0; });
 	}
 
 	[Fact]
