@@ -92,14 +92,18 @@ public class ShopStashTests
 		using (Play play = new Play())
 		{
 			play.Run(Play.ToOverworld);
-			play.TalkTo(16, 7);
+			play.TalkTo(4, 7);
+			play.Run("a", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "up", "a");
 			Assert.Equal("> ITEMS\n  STUDENTS\n  LOG OUT\n  Welcome to the Internet!", play.Screen);
 			play.Run("a", "a");
 			Assert.Equal(0, Amount(21));
 			Assert.Equal("Flyer", GameState.stash.GetItemAtIndex(0).Name);
 			Assert.Contains("  Inventory\n  Stored\n> Ice Pack\n  Flyer", play.Screen);
 
-			play.Run("right", "a");
+			play.Run("right", "b", "down", "a", "a");                                            // STUDENTS opens on the team
+			Assert.Equal("Rookie", GameState.stashedRoster.Single().Name);
+
+			play.Run("b", "up", "a", "right", "a");
 			Assert.Equal(1, Amount(21));
 			Assert.Equal(0, GameState.stash.GetNumberOfItems());
 			play.Run("b", "down", "down", "a");                                                  // LOG OUT

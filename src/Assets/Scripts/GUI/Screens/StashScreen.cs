@@ -450,6 +450,7 @@ public class StashScreen : GameScreen
 		}
 		
 		_currentItem = 0;
+		_isSelectingStored = false;
 		_isSelectingMenu = true;
 		_message = WELCOME_MESSAGE;
 		UpdateSelectorPosition();
