@@ -238,6 +238,11 @@ public class OverworldTests
 			play.Run("a", "a", "down", "a");
 			Assert.Equal(2, GameState.stashedRoster.Count);                                     // the one replaced
 			Assert.Equal(6, GameState.player.GetNumberOfStudentsInRoster());
+
+			play.Run(Enumerable.Repeat("right", 23).ToArray());
+			play.Run("up", "up", "up", "up", "right", "up", "a", "a", "down", "a");             // the Kick Coach teaches the second only
+			Assert.Contains("Leg Kick", GameState.player.Team[1].KnownAbilities.Select(a => a.Name));
+			Assert.DoesNotContain("Leg Kick", GameState.player.Team[2].KnownAbilities.Select(a => a.Name));
 		}
 	}
 

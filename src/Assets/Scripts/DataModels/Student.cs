@@ -813,7 +813,7 @@ public class Student
 		student.NextLevelExperience = CalculateNextLevelExperience( Level );
 		if ( in_cloneAbilities )
 		{
-			student.KnownAbilities = KnownAbilities;
+			student.KnownAbilities = new List<Ability>( KnownAbilities );
 		}
 
 		student.CalculateSecondaryStats();
