@@ -12,6 +12,11 @@ public class ExtrasTests
 		{
 			play.Run(Play.ToOverworld);
 			Assert.Contains("[player] lowerside_club 28,13", play.Run("key Alpha6", "wait 1"));
+			string shown = play.Run("key Alpha1", "wait 1", "left");
+			Assert.Contains("[player] mudsville_ext 19,20", shown);
+			Assert.DoesNotContain("[analytics] Error", shown);
+			Assert.Equal("mudsville_ext", GameState.tilemap.CurrentMapName);
+			Assert.Equal(22, GameState.tilemap.Width);
 
 			Student rookie = GameState.player.Team[0];
 			play.Run("key O");
@@ -31,10 +36,11 @@ public class ExtrasTests
 		using (Play play = new Play())
 		{
 			play.Run(Play.ToOverworld);
-			string shown = play.Run("key Alpha1", "wait 1");
-			Assert.Contains("[analytics] Teleport mapName=mudsville_ext", shown);
+			GameState.Teleport("mudsville_int", new Vector2(20, 20));
+			string shown = play.Run("wait 1");
+			Assert.Contains("[analytics] Teleport mapName=mudsville_int", play.Output);
 			Assert.Contains("[analytics] Error message=Object reference not set to an instance of an object.", shown);
-			Assert.Equal("mudsville_ext", GameState.tilemap.CurrentMapName);
+			Assert.Equal("mudsville_int", GameState.tilemap.CurrentMapName);
 		}
 	}
 
