@@ -93,7 +93,9 @@ public class ShopStashTests
 		{
 			play.Run(Play.ToOverworld);
 			play.TalkTo(4, 7);
-			play.Run("a", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "right", "up", "a");
+			play.Run("a");
+			play.Run(Enumerable.Repeat("right", 12).ToArray());
+			play.Run("up", "a");
 			Assert.Equal("> ITEMS\n  STUDENTS\n  LOG OUT\n  Welcome to the Internet!", play.Screen);
 			play.Run("a", "a");
 			Assert.Equal(0, Amount(21));
