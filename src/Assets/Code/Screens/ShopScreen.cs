@@ -259,6 +259,10 @@ public class ShopScreen : GameScreen
 				else if( _currentItem >= _items.Count )
 				{
 					_currentItem = _items.Count - 1;
+					if( _currentItem < _startIndex )
+					{
+						_startIndex--;
+					}
 					UpdateSelectorPosition();
 				}
 			
@@ -307,6 +311,10 @@ public class ShopScreen : GameScreen
 				else if( _currentItem >= numItems)
 				{
 					_currentItem = numItems - 1;
+					if( _currentItem < _startIndex )
+					{
+						_startIndex--;
+					}
 					UpdateSelectorPosition();
 				}
 			}
