@@ -87,6 +87,25 @@ public class ShopStashTests
 	}
 
 	[Fact]
+	public void BuyingOrSellingOutTheEndOfAScrolledListKeepsTheSelectorOnTheList()
+	{
+		using (Play play = AtTheShop())
+		{
+			Shop shop = DAL.GetNPCByID(21).Events.OfType<Shop>().Single();
+			GameState.player.AddMoney(1000);
+			play.Run("a");
+			play.Run(Enumerable.Repeat("down", 6).ToArray());
+			Assert.Contains("> Second Wind", play.Screen);
+			play.PressAUntil(() => shop.Items.Count == 0, 20);                                  // bought out from the bottom up
+
+			play.Run("down", "a");
+			play.Run(Enumerable.Repeat("down", 7).ToArray());
+			play.PressAUntil(() => GameState.player.GetNumberOfItems() == 0, 20);               // sold out from the bottom up
+			Assert.Contains("> SELL", play.Screen);
+		}
+	}
+
+	[Fact]
 	public void TheStashMovesItemsBothWays()
 	{
 		using (Play play = new Play())
