@@ -133,6 +133,37 @@ public class ShopStashTests
 	}
 
 	[Fact]
+	public void TheStashItemListsStayOnScreenWhenScrolledOrEmptied()
+	{
+		using (Play play = new Play())
+		{
+			play.Run(Play.ToOverworld);
+			foreach (int id in new[] { 2, 3, 4, 5, 6 })
+			{
+				GameState.player.AddItem(id, 1);
+			}
+			play.TalkTo(16, 7);
+			play.Run("a");
+			play.Run(Enumerable.Repeat("down", 6).ToArray());
+			play.Run("a", "right", "a");                                                         // the Stripe stored and taken back
+			Assert.Equal(0, GameState.stash.GetNumberOfItems());
+			Assert.Equal(7, GameState.player.GetNumberOfItems());
+
+			play.Run(Enumerable.Repeat("down", 6).ToArray());
+			play.Run("b", "a");
+			Assert.Contains("  Inventory\n  Stored\n> Flyer", play.Screen);
+
+			play.Run(Enumerable.Repeat("a", 7).ToArray());
+			play.Run("b", "a", "a");                                                             // A on an empty inventory
+			play.Run("right");
+			play.Run(Enumerable.Repeat("down", 6).ToArray());
+			play.Run("a", "left", "a");                                                          // the last one taken back and stored again
+			Assert.Equal(7, GameState.stash.GetNumberOfItems());
+			Assert.Equal(0, GameState.player.GetNumberOfItems());
+		}
+	}
+
+	[Fact]
 	public void TheStashKeepsTheTeamBetweenOneAndSixStudents()
 	{
 		using (Play play = new Play())

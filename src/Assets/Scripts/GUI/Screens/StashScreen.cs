@@ -364,13 +364,14 @@ public class StashScreen : GameScreen
 				if (GameState.stash.GetNumberOfItems() == 0)
 				{
 					_isSelectingStored = false;
+					DetermineCurrentItem(ref _startIndexPlayer, GameState.player.GetNumberOfItems());
 				}
 				else if (GameState.stash.GetNumberOfItems() - 1 < _currentItem)
 				{
 					HandleDirection(Direction.North);
 				}
 			}
-			else if (!_isSelectingStored)
+			else if (!_isSelectingStored && GameState.player.GetNumberOfItems() > 0)
 			{
 				Item item;
 				int amount;
@@ -381,6 +382,7 @@ public class StashScreen : GameScreen
 				if (GameState.player.GetNumberOfItems() == 0)
 				{
 					_isSelectingStored = true;
+					DetermineCurrentItem(ref _startIndexStored, GameState.stash.GetNumberOfItems());
 				}
 				else if (GameState.player.GetNumberOfItems() - 1 < _currentItem)
 				{
@@ -450,6 +452,8 @@ public class StashScreen : GameScreen
 		}
 		
 		_currentItem = 0;
+		_startIndexPlayer = 0;
+		_startIndexStored = 0;
 		_isSelectingStored = false;
 		_isSelectingMenu = true;
 		_message = WELCOME_MESSAGE;
