@@ -243,6 +243,7 @@ public class OverworldTests
 			play.Run("up", "up", "up", "up", "right", "up", "a", "a", "down", "a");             // the Kick Coach teaches the second only
 			Assert.Contains("Leg Kick", GameState.player.Team[1].KnownAbilities.Select(a => a.Name));
 			Assert.DoesNotContain("Leg Kick", GameState.player.Team[2].KnownAbilities.Select(a => a.Name));
+			Assert.False(GameState.IsSelectingAbility);
 		}
 	}
 

@@ -375,6 +375,7 @@ public static class GameState
     public static void FinishedSelectingFighter()
     {
         GUIState.PreviousScreen();
+        IsSelectingAbility = false;
 
         // If in combat, and not replacing start a combat with the new fighter.
         if (IsInCombat && GUIState.SelectFighterScreen.Reason != FighterSelectReason.Replace)
