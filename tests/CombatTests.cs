@@ -117,6 +117,7 @@ public class CombatTests
 			float accuracy = enemy.Accuracy;
 			enemy.RemoveAllStatusEffects();
 			enemy.ApplyStatusEffect(new StatusEffect(StatusTypes.Cripple, 1, 2));
+			enemy.ApplyStatusEffect(new StatusEffect(StatusTypes.Cripple, 1, 2));               // crippled again: the speed drops once
 			enemy.ApplyStatusEffect(new StatusEffect(StatusTypes.Blind, 1, 0));
 			enemy.ApplyStatusEffect(new StatusEffect(StatusTypes.Wound, 1, 3));
 			Assert.Equal(speed - 2, enemy.CurrentStats.Speed);

@@ -300,6 +300,10 @@ public class Student
 		{
 			if ( StatusEffects[i].Type == in_effectType )
 			{
+				if ( in_effectType == StatusTypes.Cripple )
+				{
+					CurrentStats.Speed += StatusEffects[i].Intensity; // Restore speed
+				}
 				StatusEffects.RemoveAt( i );
 				break;
 			}
