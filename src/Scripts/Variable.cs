@@ -6,6 +6,7 @@ class Variable : NPCEvent
     {
         Initialize();
         VariableID = in_variableId;
+        IsSetVariable = in_setVariable;
 
         if (in_setVariable)
         {
@@ -31,6 +32,7 @@ class Variable : NPCEvent
     public int IncrementValue { get; private set; }
     public int DecrementValue { get; private set; }
     public int SetValue { get; private set; }
+    public bool IsSetVariable { get; private set; }
 
     private void Initialize()
     {
@@ -41,7 +43,7 @@ class Variable : NPCEvent
     {
         if (GameState.GlobalVariables.ContainsKey(VariableID))
         {
-            if (SetValue > 0)
+            if (IsSetVariable)
             {
                 GameState.GlobalVariables[VariableID] = SetValue;
             }
@@ -63,5 +65,6 @@ class Variable : NPCEvent
         IncrementValue = System.Int32.Parse(XMLNode["increment_value"].InnerText);
         DecrementValue = System.Int32.Parse(XMLNode["decrement_value"].InnerText);
         SetValue = System.Int32.Parse(XMLNode["set_value"].InnerText);
+        IsSetVariable = SetValue != 0;
     }
 }
