@@ -611,7 +611,7 @@ public static class DAL {
         doc.LoadXml(xmlText);
         
 		// Load all encounter groups
-        foreach(XmlNode node in ((XmlNode)doc.DocumentElement)["encounter_groups"].ChildNodes) {
+        foreach(XmlNode node in doc.DocumentElement["encounter_groups"].ChildNodes) {
             int id = Convert.ToInt32(node.Attributes["id"].Value);
             string name = node.Attributes["name"].Value;
             
@@ -631,7 +631,7 @@ public static class DAL {
         }
 
 		// Load all encounter areas, each a region of a map tied to an encounter group.
-        foreach(XmlNode node in ((XmlNode)doc.DocumentElement)["specific_encounters"].ChildNodes) {
+        foreach(XmlNode node in doc.DocumentElement["specific_encounters"].ChildNodes) {
             int id = Convert.ToInt32(node.Attributes["id"].Value);
             string tilemap = node["tilemap"].InnerText;
             int minX = Convert.ToInt32(node["start_point"].Attributes["x"].Value);

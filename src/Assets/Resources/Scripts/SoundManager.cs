@@ -26,8 +26,8 @@ public class SoundManager : MonoBehaviour
 	{
 		GameState.soundManager = this;
 		_cachedSounds = new Dictionary<string, AudioClip>();
-		_cachedSounds.Add("menu_up", (AudioClip)Resources.Load<AudioClip>("Sound/menu_up"));
-		_cachedSounds.Add("menu_down", (AudioClip)Resources.Load<AudioClip>("Sound/menu_down"));
+		_cachedSounds.Add("menu_up", Resources.Load<AudioClip>("Sound/menu_up"));
+		_cachedSounds.Add("menu_down", Resources.Load<AudioClip>("Sound/menu_down"));
 	}
 	
 	public void PlaySong(string in_songName, bool in_loop = true, bool in_isCombatSong = false)
@@ -38,14 +38,14 @@ public class SoundManager : MonoBehaviour
 			return;
 		}
 		
-        AudioClip songClip = ((AudioClip)Resources.Load<AudioClip>("Music/" + in_songName));
+        AudioClip songClip = Resources.Load<AudioClip>("Music/" + in_songName);
 		
 		if(songClip == null)
 		{
 			return;
 		}
 		
-		GetComponent<AudioSource>().clip = (AudioClip)songClip;
+		GetComponent<AudioSource>().clip = songClip;
 		GetComponent<AudioSource>().loop = in_loop;
 		GetComponent<AudioSource>().Play();
 
@@ -61,7 +61,7 @@ public class SoundManager : MonoBehaviour
 		if(_cachedSounds.ContainsKey(in_soundName))
 			clip = _cachedSounds[in_soundName];
 		else
-			clip = ((AudioClip)Resources.Load<AudioClip>("Sound/" + in_soundName));
+			clip = Resources.Load<AudioClip>("Sound/" + in_soundName);
 		
 		GetComponent<AudioSource>().PlayOneShot(clip);
 	}

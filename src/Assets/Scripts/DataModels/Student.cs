@@ -438,7 +438,7 @@ public class Student
 		}
 		else if ( in_stat == 2 ) // Average stat
 		{
-			result = (float)in_level;
+			result = in_level;
 		}
 		else if ( in_stat == 3 ) // High stat
 		{

@@ -153,7 +153,7 @@ public class CombatScreen : GameScreen
         Type = ScreenType.Combat;
         _fontSize = GUIState.GuiSkin.label.fontSize;
 
-        float fs = (float)_fontSize;
+        float fs = _fontSize;
         UpdateForGreenMode(GameState.IsGreenMode);
         // TEXT POSITIONING!
         //set up combat menu here- menu buttons for attacking, using items, switching students, and running
@@ -716,7 +716,7 @@ public class CombatScreen : GameScreen
     {
         GUI.DrawTexture(new Rect(
             in_currentRect.x - (_fontSize*2 / 3),
-            in_currentRect.y + (int)_fontSize / 4,
+            in_currentRect.y + _fontSize / 4,
             _fontSize / 2,
             _fontSize / 2),
             GUIState.Selector);
