@@ -46,7 +46,7 @@ public static class AnalyticsManager
 		{
 			{ "message", in_error }
 		};
-		AnalyticsResult analyticsResult = Analytics.CustomEvent("Error", obj);
+		Analytics.CustomEvent("Error", obj);
 	}
 
 	private static string TrimMapName(string in_mapName)

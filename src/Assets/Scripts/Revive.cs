@@ -5,8 +5,7 @@ public class Revive : Item
 	public Revive(int in_id, string in_name, string in_useText, string in_description, int in_price, int in_healPercentage) :		
 	     base(in_id, in_name, in_useText, in_description, in_price)
 	{
-		float percent = in_healPercentage / 100f;
-		_healPercentage = percent;
+		_healPercentage = in_healPercentage / 100f;
 	}
 	
 	private float _healPercentage;

@@ -567,8 +567,7 @@ public class Student
 
 	public void UpdateBoosts()
 	{
-		int orConstant = _activeBoosts.Count;
-		for ( int i = orConstant - 1; i >= 0; i-- ) // Looping in reverse
+		for ( int i = _activeBoosts.Count - 1; i >= 0; i-- ) // Looping in reverse
 		{
 			Boost boost = _activeBoosts[i];
 			boost.CurrentRound += 1;
@@ -670,8 +669,7 @@ public class Student
 		if ( in_randomize ) // If student is random, pick random experience
 		{
 			Experience = CalculateNextLevelExperience( in_level - 1 );
-			int temp = Random.Range( Experience, NextLevelExperience );
-			Experience = temp;
+			Experience = Random.Range( Experience, NextLevelExperience );
 		}
 	}
 

@@ -830,12 +830,12 @@ public class CombatScreen : GameScreen
             if (!_isPlayerStudentDead)
             {
                 //Move current player fighter to default place
-                _playerFighterRect.position = Vector2.Lerp(_endPlayerRect.position, _startPlayerRect.position, _switchingTimer); ;
+                _playerFighterRect.position = Vector2.Lerp(_endPlayerRect.position, _startPlayerRect.position, _switchingTimer);
             }
             else
             {
                 //Move current player fighter to goal rect
-                _playerFighterRect.position = Vector2.Lerp(_endPlayerRect.position, _rectStudentAnimGoal.position, _switchingTimer); ;
+                _playerFighterRect.position = Vector2.Lerp(_endPlayerRect.position, _rectStudentAnimGoal.position, _switchingTimer);
             }
         }
         else if (!_slidingIn)
