@@ -42,16 +42,16 @@ public class Student
 			string status = p[7].Substring( 1, p[7].Length - 2 );
 			if ( status.Contains( "," ) )
 			{
-				string[] sL = status.Split( ',' );
-				if ( sL[0].Contains( "-" ) )
+				string[] effects = status.Split( ',' );
+				if ( effects[0].Contains( "-" ) )
 				{
-					foreach ( string effect in sL )
+					foreach ( string effect in effects )
 					{
 						string[] e = effect.Split( '-' );
 						StatusTypes type = (StatusTypes)System.Convert.ToInt32( e[0] );
-						int intensity = System.Convert.ToInt32( e[1] );
-						int counter = System.Convert.ToInt32( e[2] );
-						StatusEffect se = new StatusEffect( type, intensity, counter );
+						int duration = System.Convert.ToInt32( e[1] );
+						int intensity = System.Convert.ToInt32( e[2] );
+						StatusEffect se = new StatusEffect( type, duration, intensity );
 						statusEffects.Add( se );
 					}
 				}
