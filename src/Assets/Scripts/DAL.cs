@@ -106,19 +106,19 @@ public static class DAL {
             } // rank-up node
                      
             // Base Stats
-            Stats status = new Stats();
+            Stats stats = new Stats();
             foreach(XmlNode child in node["stats"]) {
                 int statVal = int.Parse(child.InnerText);
                 if(child.Name.Equals("health")) {
-                    status.Health = statVal;
+                    stats.Health = statVal;
                 } else if(child.Name.Equals("attack")) {
-                    status.Attack = statVal;
+                    stats.Attack = statVal;
                 } else if(child.Name.Equals("defense")) {
-                    status.Defense = statVal;
+                    stats.Defense = statVal;
                 } else if(child.Name.Equals("special")) {
-                    status.Special = statVal;
+                    stats.Special = statVal;
                 } else if(child.Name.Equals("speed")) {
-                    status.Speed = statVal;
+                    stats.Speed = statVal;
                 }
             } // stats node
 
@@ -143,7 +143,7 @@ public static class DAL {
             // Description
             string description = node["description"].InnerText;
 
-            Student s = new Student(id, name, type, level, nextStudent, status, XPGain, studentAbilities, spriteName, description);
+            Student s = new Student(id, name, type, level, nextStudent, stats, XPGain, studentAbilities, spriteName, description);
             students.Add(s);
         } // student node loop
     } // LoadStudentsFromXML
@@ -375,8 +375,8 @@ public static class DAL {
                 
             case "flyer":
                 #region Flyer
-                int destination = Convert.ToInt32(variable1[0]);
-                it = new Flyer(id, name, useText, description, price, destination);
+                int maxLevel = Convert.ToInt32(variable1[0]);
+                it = new Flyer(id, name, useText, description, price, maxLevel);
                 #endregion
                 break;
                 
@@ -765,13 +765,13 @@ public static class DAL {
 		AudioClip clip = new AudioClip();
         string[] temp = in_filename.Split('.');
 		string filenameNoExt = temp[0];
-		string extension = in_subDirectory + "/" + filenameNoExt;
+		string path = in_subDirectory + "/" + filenameNoExt;
 
 		bool foundFile = false;
 		foreach(string s in new string[] {String.Empty, ".ogg"}) {
-			if(File.Exists(modFolder + extension + s)) {
+			if(File.Exists(modFolder + path + s)) {
 				foundFile = true;
-				WWW www = new WWW("file:///" + modFolder + extension + s);
+				WWW www = new WWW("file:///" + modFolder + path + s);
 				clip = www.audioClip;
 				int timeout = 0;
 				while(!www.isDone) {
@@ -784,7 +784,7 @@ public static class DAL {
 			}            
 		}
 		if(!foundFile) {
-			clip = Resources.Load<AudioClip>(dataFolder + extension);
+			clip = Resources.Load<AudioClip>(dataFolder + path);
 		}
 
 		return clip;

@@ -151,7 +151,7 @@ public class Ability
     /// <returns></returns>
     private float CalculateEffectivenessMultiplier(Student in_attacker, Student in_defender)
     {
-        float multipler = 1.0F;
+        float multiplier = 1.0F;
 
         StudentTypes attacker = in_attacker.Type;
         StudentTypes defender = in_defender.Type;
@@ -161,11 +161,11 @@ public class Ability
             // Brawler attacking spirit
             if(defender == StudentTypes.Spirit || defender == StudentTypes.Weapon)
             {
-                multipler = 1.25F;
+                multiplier = 1.25F;
             }
             else if(defender == StudentTypes.Striker || defender == StudentTypes.Grappler)
             {
-                multipler = 0.75F;
+                multiplier = 0.75F;
             }
         }
         else if(attacker == StudentTypes.Grappler)
@@ -173,11 +173,11 @@ public class Ability
             // Grappler attacking striker
             if(defender == StudentTypes.Striker || defender == StudentTypes.Brawler)
             {
-                multipler = 1.25F;
+                multiplier = 1.25F;
             }
             else if(defender == StudentTypes.Spirit || defender == StudentTypes.Weapon)
             {
-                multipler = 0.75F;
+                multiplier = 0.75F;
             }
         }
         else if(attacker == StudentTypes.Spirit)
@@ -185,11 +185,11 @@ public class Ability
             // Spirit attacking weapon
             if(defender == StudentTypes.Grappler || defender == StudentTypes.Weapon)
             {
-                multipler = 1.25F;
+                multiplier = 1.25F;
             }
             else if(defender == StudentTypes.Striker || defender == StudentTypes.Brawler)
             {
-                multipler = 0.75F;
+                multiplier = 0.75F;
             }
         }
         else if(attacker == StudentTypes.Striker)
@@ -197,11 +197,11 @@ public class Ability
             // Striker attacking spirit
             if(defender == StudentTypes.Spirit || defender == StudentTypes.Brawler)
             {
-                multipler = 1.25F;
+                multiplier = 1.25F;
             }
             else if(defender == StudentTypes.Grappler || defender == StudentTypes.Weapon)
             {
-                multipler = 0.75F;
+                multiplier = 0.75F;
             }
         }
         else if(attacker == StudentTypes.Weapon)
@@ -209,15 +209,15 @@ public class Ability
             // Weapon attacking striker
             if(defender == StudentTypes.Striker || defender == StudentTypes.Grappler)
             {
-                multipler = 1.25F;
+                multiplier = 1.25F;
             }
             else if(defender == StudentTypes.Brawler || defender == StudentTypes.Spirit)
             {
-               multipler = 0.75F;
+               multiplier = 0.75F;
             }
         }
         
-        return multipler;
+        return multiplier;
     }
     #endregion
 }

@@ -343,11 +343,11 @@ public static class GUIState  {
 
 	public static string ReplaceNameTags(string in_text, Student in_attacker, Student in_defender)
 	{
-		string name = in_text;
-		name = name.Replace("%AS%", in_attacker.Name);
-		name = name.Replace("%DS%", in_defender.Name);
+		string text = in_text;
+		text = text.Replace("%AS%", in_attacker.Name);
+		text = text.Replace("%DS%", in_defender.Name);
 
-		return name;
+		return text;
 	}
 
 	public static void ShowAttackAnimation(int in_animation)

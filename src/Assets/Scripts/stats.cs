@@ -15,13 +15,13 @@ public class Stats
 	{
 		string substring = in_serializedStats.Substring(1, in_serializedStats.Length - 2);
 		
-		string[] newString = substring.Split(new char[] { ',' });
+		string[] values = substring.Split(new char[] { ',' });
 		
-		Attack = Convert.ToInt32(newString[0]);
-		Defense = Convert.ToInt32(newString[1]);
-		Health = Convert.ToInt32(newString[2]);
-		Special = Convert.ToInt32(newString[3]);
-		Speed = Convert.ToInt32(newString[4]);
+		Attack = Convert.ToInt32(values[0]);
+		Defense = Convert.ToInt32(values[1]);
+		Health = Convert.ToInt32(values[2]);
+		Special = Convert.ToInt32(values[3]);
+		Speed = Convert.ToInt32(values[4]);
 	}
 	
 	public Stats Clone()

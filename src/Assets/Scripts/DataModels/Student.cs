@@ -32,8 +32,8 @@ public class Student
 		Stats maxStats = new Stats( p[5] );
 		List<Ability> knownAbilities = new List<Ability>();
 		string abilities = p[6].Substring( 1, p[6].Length - 2 );
-		string[] aL = abilities.Split( ',' );	
-		foreach ( string ability in aL )
+		string[] abilityIDs = abilities.Split( ',' );	
+		foreach ( string ability in abilityIDs )
 			knownAbilities.Add( DAL.GetAbilityByID( System.Convert.ToInt32( ability ) ) );
 		
 
@@ -520,8 +520,8 @@ public class Student
 			{
 				if ( in_randomize )
 				{
-					int y = Random.Range( 0, 4 );
-					KnownAbilities[y] = in_ability;
+					int index = Random.Range( 0, 4 );
+					KnownAbilities[index] = in_ability;
 				}
 				else
 				{

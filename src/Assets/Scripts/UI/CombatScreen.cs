@@ -32,7 +32,7 @@ public class CombatScreen : GameScreen
     private bool _isIntro = true;
     private float _introLength = 4;
     private bool _slidingIn = true;
-    private int _nextFigher;
+    private int _nextFighter;
     private bool _isPlayerStudentDead;
     private bool _isRandomEncounter;
     private bool _didCaptureStudent;
@@ -680,14 +680,14 @@ public class CombatScreen : GameScreen
         GUI.Box(_itemsMenuRect, string.Empty);
         for (int i = 0; i < 4; i++)
         {
-            Item in_item;
+            Item item;
             int amount;
-            GameState.player.GetItemAndAmountAtIndex(i+_itemStartIndex, out in_item, out amount);
-            if (in_item != null)
+            GameState.player.GetItemAndAmountAtIndex(i+_itemStartIndex, out item, out amount);
+            if (item != null)
             {
-                if (!in_item.Name.Equals("None"))
+                if (!item.Name.Equals("None"))
                 {
-                    GUI.Label(_itemRects[i], in_item.Name);
+                    GUI.Label(_itemRects[i], item.Name);
                     GUI.Label(_itemAmountRects[i], "x"+amount);
                 }
             }
@@ -809,7 +809,7 @@ public class CombatScreen : GameScreen
         }
         else if (!_slidingIn)
         {
-            SetCurrentEnemyStudent(_nextFigher);
+            SetCurrentEnemyStudent(_nextFighter);
             _slidingIn = true;
             if (!_isFinalEnemyStudent)
                 AddMessage(_currentEnemyStudent.Name + ", it's your turn!");
@@ -1108,7 +1108,7 @@ public class CombatScreen : GameScreen
             _isEnemySwitchingStudents = true;
             _slidingOut = true;
             _slidingIn = false;
-            _nextFigher = indexOfFirstAlive;
+            _nextFighter = indexOfFirstAlive;
             if (indexOfFirstAlive == _enemyTeam.Count - 1)
             {
                 _isFinalEnemyStudent = true;
