@@ -260,7 +260,7 @@ public class TileMap : MonoBehaviour
 				tileTexture.wrapMode = TextureWrapMode.Clamp;
 				tileTexture.Apply();
 				
-				sprites[x + y * columns] = Sprite.Create(tileTexture, new Rect(0, 0, TILE_DIMENSIONS, TILE_DIMENSIONS), new Vector2(0.5f, 0.5f), 16f);
+				sprites[x + y * columns] = Sprite.Create(tileTexture, new Rect(0, 0, TILE_DIMENSIONS, TILE_DIMENSIONS), new Vector2(0.5f, 0.5f), TILE_DIMENSIONS);
 			}
 		}
 		

@@ -380,7 +380,7 @@ public class ShopScreen : GameScreen
 					}
 				}
 				
-				if(_currentItem > _startIndex + 5)
+				if(_currentItem >= _startIndex + MAX_ITEMS_SHOWN)
 				{
 					_startIndex++;
 				}
