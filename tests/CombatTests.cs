@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9 to 14: attacks, items, students, running, winning and losing, levelling up.
+// Attacks, items, students, running, winning and losing, levelling up.
 public class CombatTests
 {
 	// A wild fight in the encounter area, with the scene's step counts lowered so that the first step starts it.

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 23 to 27: debug keys, touch, the screenshot, analytics and the mod folder.
+// Debug keys, touch, the screenshot, analytics and the mod folder.
 public class ExtrasTests
 {
 	[Fact]

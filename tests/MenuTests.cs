@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 to 4 and 15 to 20: the main menu, credits, the in-game menu, save and load, options and quitting.
+// The main menu, credits, the in-game menu, save and load, options and quitting.
 public class MenuTests
 {
 	[Fact]

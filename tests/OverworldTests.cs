@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5 to 8: walking, random encounters, talking to NPCs and each NPC event.
+// Walking, random encounters, talking to NPCs and each NPC event.
 public class OverworldTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 21 and 22: the shop and the stash, opened by their NPCs.
+// The shop and the stash, opened by their NPCs.
 public class ShopStashTests
 {
 	static Play AtTheShop()
