@@ -763,8 +763,7 @@ public static class DAL {
 
 	public static AudioClip LoadAudioFile(string in_filename, string in_subDirectory = "music") {
 		AudioClip clip = new AudioClip();
-        string[] temp = in_filename.Split('.');
-		string filenameNoExt = temp[0];
+		string filenameNoExt = in_filename.Split('.')[0];
 		string path = in_subDirectory + "/" + filenameNoExt;
 
 		bool foundFile = false;

@@ -25,10 +25,7 @@ public class MainGUI : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		float bottomY = Screen.height * 2/3;
-		
-		
-		bottomY = GUIState.ViewPort.y + GUIState.Height;
+		float bottomY = GUIState.ViewPort.y + GUIState.Height;
 
 		_bottomRect = new Rect(0, bottomY, Screen.width, Screen.height / 2);
 		_topRect = new Rect(0, 0, Screen.width, Screen.height / 9);
