@@ -303,4 +303,33 @@ public class MenuTests
 			Assert.Equal(saved, Saved());
 		}
 	}
+
+	[Fact]
+	public void LoadGameKeepsASoldOutShopAndAStashedStudentsOnlyEffect()
+	{
+		string prefs;
+		using (Play play = new Play())
+		{
+			prefs = play.PrefsPath;
+			play.Run(Play.ToOverworld);
+			Student stashed = DAL.GetStudentByID(1).Clone();
+			stashed.ApplyStatusEffect(new StatusEffect(StatusTypes.Wound, 3, 2));
+			GameState.stashedRoster.Add(stashed);
+			GameState.player.SetMoney(2000);
+			play.TalkTo(14, 7);
+			play.Run("a", "a");
+			Shop shop = DAL.GetNPCByID(21).Events.OfType<Shop>().Single();
+			play.PressAUntil(() => shop.Items.Count == 0);                                      // buys the shop out
+			play.Run("b", "wait 1", "a", "start", "down", "down", "down", "a");
+			Assert.Contains("Save successful!", play.Screen);
+		}
+		using (Play play = new Play(1, prefs))
+		{
+			play.Run(Play.ToMainMenu);
+			string loaded = play.Run("a", "wait 1");
+			Assert.DoesNotContain("[error]", loaded);
+			Assert.Empty(DAL.GetNPCByID(21).Events.OfType<Shop>().Single().Items);
+			Assert.Equal(StatusTypes.Wound, GameState.stashedRoster.Single().StatusEffects.Single().Type);
+		}
+	}
 }

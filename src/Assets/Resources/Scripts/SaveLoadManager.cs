@@ -104,7 +104,8 @@ public class SaveLoadManager : MonoBehaviour
 		string abilitiesStr = "[";
 		foreach(Ability ability in student.KnownAbilities)
 			abilitiesStr += ability.ID + ",";
-		abilitiesStr = abilitiesStr.Substring(0, abilitiesStr.Length - 1);
+		if(abilitiesStr.Length > 1)
+			abilitiesStr = abilitiesStr.Substring(0, abilitiesStr.Length - 1);
 		abilitiesStr += "]";
 		
 		serialized += abilitiesStr + "_";
@@ -564,7 +565,7 @@ public class SaveLoadManager : MonoBehaviour
 					Shop currShop = curr.GetEventByID(eventID) as Shop;
 					currShop.ResetInventory();
 					
-					string[] itemStrings = itemData.Split(',');
+					string[] itemStrings = itemData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 					
 					foreach(string itemString in itemStrings)
 					{

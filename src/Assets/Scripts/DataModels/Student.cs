@@ -32,7 +32,7 @@ public class Student
 		Stats maxStats = new Stats( p[5] );
 		List<Ability> knownAbilities = new List<Ability>();
 		string abilities = p[6].Substring( 1, p[6].Length - 2 );
-		string[] abilityIDs = abilities.Split( ',' );	
+		string[] abilityIDs = abilities.Split( new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries );	
 		foreach ( string ability in abilityIDs )
 			knownAbilities.Add( DAL.GetAbilityByID( System.Convert.ToInt32( ability ) ) );
 		
@@ -40,7 +40,7 @@ public class Student
 		List<StatusEffect> statusEffects = new List<StatusEffect>();
 		{
 			string status = p[7].Substring( 1, p[7].Length - 2 );
-			if ( status.Contains( "," ) )
+			if ( status.Length > 0 )
 			{
 				string[] effects = status.Split( ',' );
 				if ( effects[0].Contains( "-" ) )
