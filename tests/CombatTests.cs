@@ -349,10 +349,24 @@ public class CombatTests
 		using (Play play = new Play())
 		{
 			play.Run(Play.ToOverworld);
-			play.Run("key P", "b");
+			play.Run("key P", "wait 0.6", "b");                                                 // after one flash
 			Assert.Contains("Rookie's ranking up cancelled!", play.Screen);
 			play.Run("wait 3");
-			Assert.Equal("Rookie", GameState.player.Team[0].Name);
+			Student rookie = GameState.player.Team[0];
+			Assert.Equal("Rookie", rookie.Name);
+			Assert.Equal(6, rookie.Level);
+
+			play.Run("key P");                                                                  // the next level: ranking up again
+			Assert.Contains(GUI.drawings, d => d.texture == rookie.FrontFacingSprite.texture);
+			play.Run("wait 0.6");
+			Assert.Contains(GUI.drawings, d => d.texture == DAL.GetStudentByID(rookie.RankUpStudentID).FrontFacingSprite.texture);
+		}
+		using (Play play = new Play())
+		{
+			play.Run(Play.ToOverworld);
+			GameState.player.GainExperience(170);                                               // from 55 to 225: level 6, short of level 7's 364
+			play.Run("wait 8");
+			GameState.player.GainExperience(1);
 			Assert.Equal(6, GameState.player.Team[0].Level);
 		}
 	}

@@ -754,6 +754,7 @@ public class Student
 		IncreaseStatsForLevelUp();
 		CalculateSecondaryStats();
 		CalculateAbilities();
+		NextLevelExperience = CalculateNextLevelExperience( Level );
 	}
 
 

@@ -147,6 +147,8 @@ public class EvolveScreen : GameScreen {
 		_timer = 0f;
 		_flashTimer = 0f;
 		_flashTime = 0.5f;
+		_studentTexture = _currentStudent.FrontFacingSprite.texture;
+		_isShowingCurrentStudent = true;
 	}
 	
 	public override void HandleDirection (Direction in_direction) {
