@@ -119,7 +119,7 @@ public class MenuTests
 			Assert.Equal(GameState.player.Team[0].MaxHealth, GameState.player.Team[0].CurrentHealth);
 			Assert.Contains("Rookie has been healed!", play.Output);
 			Assert.Equal(ScreenType.Inventory, GUIState.CurrentScreen.Type);
-			Assert.Contains("Items: 1", play.Screen);
+			Assert.Equal("  Items: 1\n  Savings: $150\n> Flyer\n  x1\n  Flyer\n  Recruits a wild student up to level 10.", play.Screen);
 		}
 	}
 

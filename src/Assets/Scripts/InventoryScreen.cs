@@ -212,6 +212,15 @@ public class InventoryScreen : GameScreen {
 
 	public void UpdateUI()
 	{
+		if(_currentItem > 0 && _currentItem >= GameState.player.GetNumberOfItems())
+		{
+			// The last item listed was used up: select the one above it.
+			_currentItem--;
+			if(_currentItem < _itemStartIndex)
+			{
+				_itemStartIndex--;
+			}
+		}
 		UpdateSelectorPosition();
 	}
 }
