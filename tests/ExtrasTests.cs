@@ -36,11 +36,13 @@ public class ExtrasTests
 		using (Play play = new Play())
 		{
 			play.Run(Play.ToOverworld);
-			GameState.Teleport("mudsville_int", new Vector2(20, 20));
+			GameState.Teleport("mudsville_int", new Vector2(5, 5));
 			string shown = play.Run("wait 1");
 			Assert.Contains("[analytics] Teleport mapName=mudsville_int", play.Output);
 			Assert.Contains("[analytics] Error message=Object reference not set to an instance of an object.", shown);
 			Assert.Equal("mudsville_int", GameState.tilemap.CurrentMapName);
+			play.Run("left", "left");
+			Assert.Equal(new Vector2(5, -5), GameState.player.CurrentPosition);                // an empty map, not the last one's tiles
 		}
 	}
 

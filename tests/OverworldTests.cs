@@ -267,6 +267,8 @@ public class OverworldTests
 			string shown = play.TalkTo(18, 7) + play.Run("wait 1");
 			Assert.Contains("[analytics] Teleport mapName=lowerside_club\n", shown);
 			Assert.Contains("[player] lowerside_club 2,2 facing North\n", shown);
+			string[] tiles = GameState.tilemap.transform.Cast<Transform>().Select(t => t.gameObject.name).ToArray();
+			Assert.Equal(tiles.Length, tiles.Distinct().Count());                               // the club is 30 tiles by 16: each has its own name
 			Assert.Contains("[music] overworld", play.Run("a", "wait 1"));
 			Assert.Contains("[music] indoor", play.Run("a", "wait 1"));                          // the club is an indoor map
 		}

@@ -96,6 +96,10 @@ public class TileMap : MonoBehaviour
 		catch (System.Exception e)
 		{
 			AnalyticsManager.TrackError(e.Message);
+			// Leave an empty map, not a half-loaded one that the player could walk on.
+			UnloadCurrentTilemap();
+			_width = 0;
+			_height = 0;
 		}
 	}
 	
@@ -288,7 +292,7 @@ public class TileMap : MonoBehaviour
 					float yPosition = -yIndex; // Flip Y axis
 					
 					tile.transform.localPosition = new Vector3(xPosition, yPosition, 0f);
-					tile.name = "Tile" + (yIndex * _height + xIndex);
+					tile.name = "Tile" + (yIndex * _width + xIndex);
 				}
 			}
 		}
