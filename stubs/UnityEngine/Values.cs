@@ -151,7 +151,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime { get { return 0.02f; } }
 	}
 
 	/// <summary>The screen's size in pixels, set by whoever plays the game.</summary>

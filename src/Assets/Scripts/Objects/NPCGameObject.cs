@@ -78,7 +78,7 @@ public class NPCGameObject : MonoBehaviour
 	{
 		if (_isAnimationRunning)
 		{
-			_animationTimer += Time.fixedDeltaTime;
+			_animationTimer += Time.deltaTime;
 			
 			if (_animationTimer >= _animationFrameTime)
 			{
