@@ -215,12 +215,11 @@ public class InventoryScreen : GameScreen {
 		if(_currentItem > 0 && _currentItem >= GameState.player.GetNumberOfItems())
 		{
 			// The last item listed was used up: select the one above it.
-			_currentItem--;
-			if(_currentItem < _itemStartIndex)
-			{
-				_itemStartIndex--;
-			}
+			HandleDirection(Direction.North);
 		}
-		UpdateSelectorPosition();
+		else
+		{
+			UpdateSelectorPosition();
+		}
 	}
 }
